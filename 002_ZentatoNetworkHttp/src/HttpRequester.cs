@@ -14,6 +14,7 @@ using Zentato.Network.Abstractions.Http.Interfaces;
 using Zentato.Network.Abstractions.Http.Interfaces.Connectivity;
 using Zentato.Network.Abstractions.Http.Interfaces.Policies;
 using Zentato.Network.Http.Exceptions;
+using ICircuitBreakerPolicy = Zentato.Network.Abstractions.Http.Interfaces.Policies.ICircuitBreakerPolicy;
 
 namespace Zentato.Network.Http
 {
