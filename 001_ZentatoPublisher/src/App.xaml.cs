@@ -62,6 +62,12 @@ public partial class App : System.Windows.Application
 
         await Bootstrap(args);
 
+        if (IsToClose)
+        {
+            Shutdown();
+            return;
+        }
+
         MainWindow = _host.Services.GetRequiredService<MainWindow>();
         MainWindow.Show();
 
@@ -73,7 +79,7 @@ public partial class App : System.Windows.Application
         var actualApplicationVersion = Assembly.GetExecutingAssembly().GetName().Version!.ToString(4);
         var updatesRepository = _host.Services.GetRequiredService<IUpdatesRepository>();
 
-        Model.Updates.DTOs.UpdatesGetResponse? result = null;
+        Model.ApplicationVersionsReleases.DTOs.ApplicationVersionGetResponse? result = null;
         try
         {
             // On failure, result stays null and is still passed to the update manager below.

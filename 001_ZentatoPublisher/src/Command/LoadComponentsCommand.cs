@@ -63,6 +63,7 @@ namespace Zentato.Publisher.Command
         {
             if (_componentsViewModel != null)
             {
+                _modalNavigationStore.CurrentViewModel = new LoadingViewModel();
                 var components = await _componentsService.GetComponentsAsync();
                 // Components and FilteredComponents get separate ComponentViewModel instances
                 // built from the same data. A change on an item in one list is not seen in the

@@ -81,6 +81,14 @@ namespace Zentato.Publisher.ViewModels
             SetMessageType(type);
         }
 
+        /// <summary>
+        /// The error dialog of the commands: the message HandleException gives, as an error.
+        /// </summary>
+        public ErrorMessageViewModel(ModalNavigationStore modalNavigationStore, string message)
+            : this(modalNavigationStore, message, "Zentato Publisher", eMessageType.Error)
+        {
+        }
+
         public void SetMessageType(eMessageType type)
         {
             if (type.Equals(eMessageType.Alert))

@@ -91,9 +91,11 @@ namespace Zentato.Publisher.ViewModels
             string buttonValue = null,
             string btnCloseContent = null,
             bool setLinkMessage = false,
-            Exception ex = null)
+            Exception ex = null,
+            bool showButtonOk = false)
         {
             _message = message;
+            _showButtonOk = showButtonOk;
             _buttonValue = buttonValue;
             _title = applicationCurrentName;
             _exception = ex;

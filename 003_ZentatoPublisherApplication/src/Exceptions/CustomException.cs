@@ -9,7 +9,7 @@ namespace Zentato.Publisher.Application.Exceptions
         /// Holds the same exception as InnerException.
         /// </summary>
         public Exception Exception { get; }
-        public CustomException(T errorCode, Exception exception) : base(errorCode.ToString(), exception)
+        public CustomException(T errorCode, Exception exception = null) : base(errorCode.ToString(), exception)
         {
             // The Enum constraint already ensures this, so the check cannot fail.
             if (!typeof(T).IsEnum)

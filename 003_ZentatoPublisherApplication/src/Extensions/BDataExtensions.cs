@@ -16,7 +16,7 @@ namespace Zentato.Publisher.Application.Extensions
         /// <summary>
         /// The match ignores case and expects the leading dot, as in ".model".
         /// </summary>
-        public static bool IsBDataExtension(string fileExtension)
+        public static bool IsBDataExtension(this string fileExtension)
         {
             return Extensions.Contains(fileExtension, StringComparer.OrdinalIgnoreCase);
         }

@@ -4,13 +4,13 @@ using System.Linq;
 
 namespace Zentato.Publisher.Application.Extensions
 {
-    internal sealed class PathExtensions
+    internal static class PathExtensions
     {
         /// <summary>
         /// Strips one slash from each side of both parts and joins them with one slash.
         /// CombineUrl("a/", "/b/") gives "a/b", and an empty second part gives "a".
         /// </summary>
-        public static string CombineUrl(string path1, string path2)
+        public static string CombineUrl(this string path1, string path2)
         {
             var path = $"{FixPathString(path1)}/{FixPathString(path2)}";
 
@@ -20,7 +20,7 @@ namespace Zentato.Publisher.Application.Extensions
             return path;
         }
 
-        public static string GetLastPath(string folderPath)
+        public static string GetLastPath(this string folderPath)
         {
             // Takes the last non-empty segment, so "C:\src\pkg\" gives "pkg". A path with no
             // segments throws InvalidOperationException from First.
@@ -32,7 +32,7 @@ namespace Zentato.Publisher.Application.Extensions
                         .First();
         }
 
-        public static string GetRelativePath(string basePath, string fullPath)
+        public static string GetRelativePath(this string basePath, string fullPath)
         {
             // Replace removes every occurrence of the base, not just a leading prefix, and the
             // comparison is case-sensitive.
@@ -48,7 +48,7 @@ namespace Zentato.Publisher.Application.Extensions
         /// Prefixes the source folder's own name. A file in C:\src\pkg\sub gives "pkg/sub", and one
         /// at the top gives "pkg".
         /// </summary>
-        public static string GetRelativePath(string sourceFolder, FileInfo file)
+        public static string GetRelativePath(this string sourceFolder, FileInfo file)
         {
             var lastSourcePath = GetLastPath(sourceFolder);
 

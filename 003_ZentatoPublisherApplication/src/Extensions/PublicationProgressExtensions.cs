@@ -10,7 +10,7 @@ namespace Zentato.Publisher.Application.Extensions
         /// Call once per file after it is handled. The counter is advanced before the percentage is
         /// computed.
         /// </summary>
-        public static PublicationProgressInfo Progress(PublicationProgressInfo publicationProgressInfo, FileInfo file)
+        public static PublicationProgressInfo Progress(this PublicationProgressInfo publicationProgressInfo, FileInfo file)
         {
             if (publicationProgressInfo == null || file == null)
                 throw new ArgumentNullException();
@@ -34,7 +34,7 @@ namespace Zentato.Publisher.Application.Extensions
         /// <summary>
         /// Same rules as Progress, and it also copies the MD5 and uploaded flag of the item.
         /// </summary>
-        public static PublicationProgressInfo SetUploadProgress(PublicationProgressInfo publicationProgressInfo, UploaderItem uploaderItem)
+        public static PublicationProgressInfo SetUploadProgress(this PublicationProgressInfo publicationProgressInfo, UploaderItem uploaderItem)
         {
             if (publicationProgressInfo == null || uploaderItem == null)
                 throw new ArgumentNullException();

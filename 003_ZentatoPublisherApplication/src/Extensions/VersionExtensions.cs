@@ -8,7 +8,7 @@ namespace Zentato.Publisher.Application.Extensions
 {
     internal static class VersionExtensions
     {
-        public static string GetProgramVersion(eComponentType componentType, string version)
+        public static string GetProgramVersion(this eComponentType componentType, string version)
         {
             switch (componentType)
             {

@@ -1,14 +1,9 @@
 using Zentato.Publisher.Application.Abstractions;
 using Zentato.Publisher.Application.Abstractions.Services;
 using Zentato.Publisher.Application.Extensions;
-using Zentato.Publisher.Data.Abstractions.Repository;
-using Zentato.Publisher.Model.Command;
 using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Model.Commom.Enums;
-using Zentato.Publisher.Model.Commom.Exceptions;
-using Zentato.Publisher.Security.Cryptography;
 using Symeza.Cryptography;
-using SymeZa.Repositorio;
 using System;
 using System.Collections.Generic;
 using System.IO;

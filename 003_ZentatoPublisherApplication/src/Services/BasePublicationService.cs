@@ -317,7 +317,7 @@ namespace Zentato.Publisher.Application.Services
             }
             else
             {
-                var componentFilesNotUploaded = await _storageService.GetDeltaAsync(_componentFilesList.RequestId, _publisherConfig.PublicationIni?.SerialNumber, _componentFilesList.ComponentId);
+                var componentFilesNotUploaded = await _storageService.GetDeltaAsync(_componentFilesList.RequestId, _publisherConfig.PublicationIni?.SerialNumber, _componentFilesList.ComponentId, _cancellationTokenSource.Token);
 
                 if (_cancellationTokenSource.IsCancellationRequested) return;
 

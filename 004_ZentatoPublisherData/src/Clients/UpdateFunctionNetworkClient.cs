@@ -31,7 +31,7 @@ namespace Zentato.Publisher.Data.Clients
             IAuthProvider authProvider) : base(client, authProvider)
         {
             // Uses the same base address as the other two clients.
-            BaseUri = "https://api.vendor-service.example";
+            BaseUri = Environment.GetEnvironmentVariable("ZENTATO_SERVICE_URI") ?? "https://api.vendor-service.example";
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Zentato.Publisher.Data.Repositories
         /// </summary>
         public async Task<ComponentsGetResponse> GetComponentsAsync()
         {
-            var resource = new GetComponentsResources();
+            var resource = new GetComponentsResource();
 
             var result = await _updateFunctionNetworkClient.SendRequestAsync(resource);
 
@@ -55,7 +55,7 @@ namespace Zentato.Publisher.Data.Repositories
             if (productId <= 0)
                 return new ComponentGetResponse(ComponentsErrors.InvalidParameters);
 
-            var resource = new GetComponentByProductIdResource(serialNumber, productId);
+            var resource = new GetProductRelatedComponentResource(serialNumber, productId);
 
             var result = await _updateFunctionNetworkClient.SendRequestAsync(resource);
 

@@ -30,7 +30,7 @@ namespace Zentato.Publisher.Data.Repositories
         /// </summary>
         public async Task<ContractExpirationAndCustomerInfo> GetContractExpirationAndCustomerInformationAsync(string serialNumber)
         {
-            var resource = new GetContractExpirationAndCustomerResource(serialNumber);
+            var resource = new GetContractInfoResources(serialNumber);
 
             var result = await _zentatoNetworkClient.SendRequestAsync(resource);
 

@@ -89,7 +89,7 @@ namespace Zentato.Publisher.Data.Repositories
                 return new PublicationCountGetResponse(PublicationErrors.InvalidYear);
             }
 
-            var resource = new GetPublicationsCountResource(serialNumber, componentId, year);
+            var resource = new GetPublicationsResource(componentId, year);
 
             var remoteResponse = await _updateFunctionNetworkClient.SendRequestAsync(resource);
 

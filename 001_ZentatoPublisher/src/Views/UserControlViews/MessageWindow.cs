@@ -35,7 +35,7 @@ public static class MessageWindow
         {
             var view = new MessageWindowView
             {
-                DataContext = new MessageWindowViewModel(message, applicationCurrentName, type, buttonValue, btnCloseValue, setLinkMessage, ex)
+                DataContext = new MessageWindowViewModel(message, applicationCurrentName, type, buttonValue, btnCloseValue, setLinkMessage, ex, showButtonOk)
             };
 
             view.Topmost = true;

@@ -1,0 +1,6 @@
+namespace Zentato.Publisher.Application.Abstractions.Services
+{
+    public interface IProgramPublicationService : IBasePublicationService
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Zentato.Publisher.Application.Exceptions.Errors
+{
+    public enum CommomErrors
+    {
+        InvalidSerialNumber,
+        InvalidLibraryId
+    }
+}

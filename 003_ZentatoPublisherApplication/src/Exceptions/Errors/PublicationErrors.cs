@@ -1,0 +1,10 @@
+namespace Zentato.Publisher.Application.Exceptions.Errors
+{
+    public enum PublicationErrors
+    {
+        ErrorCreatingPublication,
+        ErrorPostingPublication,
+        ErrorPostingPublicationLog,
+        MissingCompatibleComponent
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zentato.Publisher.Application.Exceptions.Errors
+{
+    public enum UpdateErrors
+    {
+        InconsistentData
+    }
+}

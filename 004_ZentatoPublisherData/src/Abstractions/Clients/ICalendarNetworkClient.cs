@@ -1,0 +1,8 @@
+using Zentato.Network.Abstractions.Http.Interfaces;
+
+namespace Zentato.Publisher.Data.Abstractions.Clients
+{
+    public interface ICalendarNetworkClient : INetworkClient
+    {
+    }
+}

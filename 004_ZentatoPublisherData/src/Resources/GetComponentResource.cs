@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using Zentato.Network.Abstractions.Http.Interfaces.Resources;
+
+namespace Zentato.Publisher.Data.Resources
+{
+	internal sealed class GetComponentResource : IRemoteResource
+	{
+		public string ResourceUri { get; }
+
+		public IDictionary<string, string> CustomHeaders => null;
+
+		public HttpMethod HttpMethod => HttpMethod.Get;
+
+		public HttpContent HttpContent => null;
+
+		public GetComponentResource(string serialNumber, int componentId)
+		{
+			ResourceUri = $"PublicationsService/Components/{componentId}?serialNumber={serialNumber}";
+		}
+	}
+}

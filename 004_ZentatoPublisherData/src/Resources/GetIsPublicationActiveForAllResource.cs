@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using Zentato.Network.Abstractions.Http.Interfaces.Resources;
+
+namespace Zentato.Publisher.Data.Resources
+{
+	internal sealed class GetIsPublicationActiveForAllResource : IRemoteResource
+	{
+		public string ResourceUri { get; }
+
+		public IDictionary<string, string> CustomHeaders => null;
+
+		public HttpMethod HttpMethod => HttpMethod.Get;
+
+		public HttpContent HttpContent => null;
+
+		public GetIsPublicationActiveForAllResource(int publicationId, string serialNumber, int componentId)
+		{
+			ResourceUri = $"PublicationsService/Components/{componentId}/Publications/{publicationId}/IsActiveForAll?serialNumber={serialNumber}";
+		}
+	}
+}
