@@ -23,20 +23,24 @@ start() {
   if [ ! -x "$here/.azurite/node_modules/.bin/azurite" ]; then
     npm install --prefix "$here/.azurite" "azurite@$azurite_version" --no-audit --no-fund --loglevel=error
   fi
-  dotnet build "$here/Zentato.Publisher.StubService/Zentato.Publisher.StubService.csproj" -c Release -o "$run/service" -v q -nologo
+  if ! dotnet build "$here/Zentato.Publisher.StubService/Zentato.Publisher.StubService.csproj" -c Release -o "$run/service" -v q -nologo >"$run/build.log" 2>&1; then
+    cat "$run/build.log" >&2; return 1
+  fi
 
   "$here/.azurite/node_modules/.bin/azurite" --inMemoryPersistence --skipApiVersionCheck --disableTelemetry --silent \
     --blobHost 127.0.0.1 --blobPort 10000 --queueHost 127.0.0.1 --queuePort 10001 --tableHost 127.0.0.1 \
-    --location "$run" >"$run/azurite.log" 2>&1 &
+    >"$run/azurite.log" 2>&1 &
   echo $! >"$run/azurite.pid"
 
   (cd "$run/service" && exec dotnet Zentato.Publisher.StubService.dll --urls "$service_url" \
     --DataFile "$here/stub-data.json") >"$run/service.log" 2>&1 &
   echo $! >"$run/service.pid"
 
-  wait_for "http://127.0.0.1:10000/" azurite "$run/azurite.pid"
-  wait_for "http://127.0.0.1:10001/" azurite "$run/azurite.pid"
-  wait_for "$service_url/stub/health" service "$run/service.pid"
+  if ! { wait_for "http://127.0.0.1:10000/" azurite "$run/azurite.pid" &&
+          wait_for "http://127.0.0.1:10001/" azurite "$run/azurite.pid" &&
+          wait_for "$service_url/stub/health" service "$run/service.pid"; }; then
+    stop; return 1
+  fi
   echo "stand-ins up: service $service_url, blob http://127.0.0.1:10000, queue http://127.0.0.1:10001"
 }
 

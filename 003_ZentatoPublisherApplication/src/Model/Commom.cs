@@ -250,8 +250,3 @@ namespace Zentato.Publisher.Model.Commom.Enums
         FinishedPublicationProccess
     }
 }
-
-// Named by usings (BackupService) whose types are not used.
-namespace Zentato.Publisher.Model.Commom.Exceptions { }
-
-namespace Zentato.Publisher.Model.Command { }
