@@ -28,8 +28,8 @@ namespace Zentato.Publisher.Data.Repositories
         }
 
         /// <summary>
-        /// Ids are sent as strings, and a null id stays null in the request. Success=true only
-        /// means a reply came back; the caller must read the status code for the outcome.
+        /// Ids are sent as strings, and a null id stays null in the request. Success follows the
+        /// reply's status code, so a refusal (401/403) is not a success.
         /// </summary>
         public async Task<OperationResult> PostPublisherAuthenticateAsync(string serialNumber, int? componentId = null, int? productId = null)
         {
@@ -41,7 +41,7 @@ namespace Zentato.Publisher.Data.Repositories
                 var remoteReponse = await _updateFunctionNetworkClient.SendRequestAsync(resource);
 
                 // The body is read with a blocking .Result inside an async method.
-                return new OperationResult(true, (int)remoteReponse.StatusCode, remoteReponse.Content.ReadAsStringAsync().Result);
+                return new OperationResult(remoteReponse.IsSuccessStatusCode, (int)remoteReponse.StatusCode, remoteReponse.Content.ReadAsStringAsync().Result);
             }
             catch(Exception) //Must not break app functioning
             {
