@@ -1,7 +1,6 @@
 // Stand-in for the vendor's delta worker behind the delta queue.
 using System.Collections.Concurrent;
 using System.Xml.Linq;
-using Azure;
 
 namespace Zentato.Publisher.StubService;
 
@@ -67,35 +66,23 @@ public sealed class DeltaWorker : BackgroundService
             Requests[id] = "Cancelled";
             await requests.GetBlobClient(id).DeleteIfExistsAsync(cancellationToken: token);
             await deltas.GetBlobClient(id).DeleteIfExistsAsync(cancellationToken: token);
-            _logger.LogInformation("request {Id} cancelled", id);
             return;
         }
 
         if (parts.Length > 1 && parts[1] == "1")
         {
             Requests[id] = "Finished";
-            _logger.LogInformation("request {Id} finished", id);
             return;
         }
 
         Requests[id] = "Pending";
-        XDocument list;
-        try
-        {
-            var content = await requests.GetBlobClient(id).DownloadContentAsync(token);
-            list = XDocument.Parse(content.Value.Content.ToString());
-        }
-        catch (RequestFailedException e) when (e.Status == 404)
-        {
-            _logger.LogWarning("request {Id} has no control list", id);
-            return;
-        }
+        var list = XDocument.Parse((await requests.GetBlobClient(id).DownloadContentAsync(token)).Value.Content.ToString());
 
         var files = _storage.Container(Storage.FilesContainer);
         await files.CreateIfNotExistsAsync(cancellationToken: token);
         foreach (var file in list.Descendants().Where(e => e.Name.LocalName == "ComponentFile").ToList())
         {
-            var md5 = Md5Of(file);
+            var md5 = file.Attribute("MD5")?.Value;
             if (!string.IsNullOrEmpty(md5) && (await files.GetBlobClient(md5).ExistsAsync(token)).Value)
                 file.Remove();
         }
@@ -103,10 +90,5 @@ public sealed class DeltaWorker : BackgroundService
         await deltas.CreateIfNotExistsAsync(cancellationToken: token);
         await deltas.GetBlobClient(id).UploadAsync(BinaryData.FromString(list.ToString()), true, token);
         Requests[id] = "Delta";
-        _logger.LogInformation("request {Id}: delta of {Count} files", id, list.Descendants().Count(e => e.Name.LocalName == "ComponentFile"));
     }
-
-    private static string? Md5Of(XElement file) =>
-        file.Attributes().FirstOrDefault(a => a.Name.LocalName == "MD5")?.Value
-        ?? file.Elements().FirstOrDefault(e => e.Name.LocalName == "MD5")?.Value;
 }

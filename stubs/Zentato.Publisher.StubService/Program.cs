@@ -9,7 +9,6 @@ using Zentato.Publisher.Model.CompatibleComponents.DTOs.Responses;
 using Zentato.Publisher.Model.Components.DTOs.Responses;
 using Zentato.Publisher.Model.Date.DTOs;
 using Zentato.Publisher.Model.Logs.DTOs.Requests;
-using Zentato.Publisher.Model.PublicationLibraries.DTOs.Responses;
 using Zentato.Publisher.Model.PublicationLogs.DTOs.Responses;
 using Zentato.Publisher.Model.Publications.DTOs.Requests;
 using Zentato.Publisher.Model.Publications.DTOs.Responses;
@@ -63,25 +62,17 @@ app.MapPost("v1/Publishers/Authenticate", () => Results.StatusCode(403));
 // ---- components ----
 var service = app.MapGroup("PublicationsService");
 
-// Supports the "$filter=<field> eq|ne <number>" form (ComponentTypeId or ComponentId) the resource sends.
+// The resource sends "$filter=ComponentTypeId ne <number>".
 service.MapGet("Components", (HttpRequest request) =>
 {
+    var m = Regex.Match(request.Query["$filter"].ToString(), @"^ComponentTypeId ne (\d+)$");
+    if (!m.Success)
+        return Results.BadRequest();
     lock (store.Lock)
-    {
-        IEnumerable<SeedComponent> components = store.Data.Components;
-        var filter = request.Query["$filter"].ToString();
-        if (!string.IsNullOrWhiteSpace(filter))
+        return Json(new ComponentsGetResponse
         {
-            var m = Regex.Match(filter.Trim(), @"^(ComponentTypeId|ComponentId)\s+(eq|ne)\s+(\d+)$", RegexOptions.IgnoreCase);
-            if (!m.Success)
-                return Results.BadRequest($"unsupported filter: {filter}");
-            var value = int.Parse(m.Groups[3].Value);
-            Func<SeedComponent, int> field = m.Groups[1].Value.Equals("ComponentId", StringComparison.OrdinalIgnoreCase) ? c => c.ComponentId : c => c.ComponentTypeId;
-            var eq = m.Groups[2].Value.Equals("eq", StringComparison.OrdinalIgnoreCase);
-            components = components.Where(c => (field(c) == value) == eq);
-        }
-        return Json(new ComponentsGetResponse { ComponentGetResponse = components.Select(ComponentOf).ToList() });
-    }
+            ComponentGetResponse = store.Data.Components.Where(c => c.ComponentTypeId != int.Parse(m.Groups[1].Value)).Select(ComponentOf).ToList()
+        });
 });
 
 service.MapGet("Components/{componentId:int}", (int componentId) =>
@@ -132,14 +123,6 @@ service.MapGet("Components/{componentId:int}/NotDeletedPublicationsCount", (int 
 {
     lock (store.Lock)
         return store.Component(componentId) is null ? Results.NotFound() : Json(new PublicationCountGetResponse { Count = store.NotDeleted(componentId).Count() });
-});
-
-// Publications created in the given year; year 0 counts every year.
-service.MapGet("Components/{componentId:int}/PublicationsCount", (int componentId, int? year) =>
-{
-    lock (store.Lock)
-        return store.Component(componentId) is null ? Results.NotFound()
-            : Json(new PublicationCountGetResponse { Count = store.NotDeleted(componentId).Count(p => (year ?? 0) == 0 || p.Created.Year == year) });
 });
 
 service.MapGet("Components/{componentId:int}/Publications/{publicationId:int}", (int componentId, int publicationId) =>
@@ -220,12 +203,8 @@ service.MapPost("Components/{componentId:int}/PublicationServers", async (int co
 {
     var body = await Body<PublicationServersPostRequest>(request);
     lock (store.Lock)
-    {
-        if (body is null || store.Publication(body.PublicationId) is not { Deleted: false } p || p.ComponentId != componentId)
-            return Results.NotFound();
-        p.ServerRecords++;
-        return Json(new PublicationsServersPostResponse());
-    }
+        return body is null || store.Publication(body.PublicationId) is not { Deleted: false } p || p.ComponentId != componentId
+            ? Results.NotFound() : Json(new PublicationsServersPostResponse());
 });
 
 service.MapPost("Components/{componentId:int}/PublicationLogs", async (int componentId, HttpRequest request) =>
@@ -259,21 +238,9 @@ service.MapPost("Components/{componentId:int}/CompatibleComponents", async (int 
     }
 });
 
-service.MapPost("Components/{componentId:int}/PublicationLibraries", (int componentId) =>
-{
-    lock (store.Lock)
-    {
-        if (store.Component(componentId) is null)
-            return Results.NotFound();
-        foreach (var p in store.Active(componentId))
-            p.LibraryRecords++;
-        return Json(new PublicationLibraryPostRsponse());
-    }
-});
-
 // ---- SAS tokens for Azurite ----
-IResult Sas((string ContainerUri, string SasToken, int ExpiresIn) sas) =>
-    Json(new SharedAccessSignatureResponse { ContainerUri = sas.ContainerUri, SasToken = sas.SasToken, ExpiresIn = sas.ExpiresIn });
+IResult Sas((string ContainerUri, string SasToken) sas) =>
+    Json(new SharedAccessSignatureResponse { ContainerUri = sas.ContainerUri, SasToken = sas.SasToken });
 
 bool Known(int componentId) { lock (store.Lock) return store.Component(componentId) is not null; }
 

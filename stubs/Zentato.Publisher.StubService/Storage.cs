@@ -21,35 +21,26 @@ public sealed class Storage
     private static readonly TimeSpan Lifetime = TimeSpan.FromHours(2);
     private readonly StorageSharedKeyCredential _credential = new(AccountName, AccountKey);
 
-    public Uri BlobUri { get; }
-    public Uri QueueUri { get; }
-
-    public Storage(IConfiguration configuration)
-    {
-        BlobUri = new Uri((configuration["Storage:BlobUri"] ?? $"http://127.0.0.1:10000/{AccountName}").TrimEnd('/') + "/");
-        QueueUri = new Uri((configuration["Storage:QueueUri"] ?? $"http://127.0.0.1:10001/{AccountName}").TrimEnd('/') + "/");
-    }
-
-    public BlobContainerClient Container(string name) => new(new Uri(BlobUri, name), _credential);
+    public BlobContainerClient Container(string name) => new(new Uri($"http://127.0.0.1:10000/{AccountName}/{name}"), _credential);
 
     public QueueClient Queue(string name) =>
-        new(new Uri(QueueUri, name), _credential, new QueueClientOptions { MessageEncoding = QueueMessageEncoding.Base64 });
+        new(new Uri($"http://127.0.0.1:10001/{AccountName}/{name}"), _credential, new QueueClientOptions { MessageEncoding = QueueMessageEncoding.Base64 });
 
     /// <summary>Creates the container when missing and returns its URI and a token (with its leading '?').</summary>
-    public async Task<(string ContainerUri, string SasToken, int ExpiresIn)> ContainerSasAsync(string name, BlobContainerSasPermissions permissions)
+    public async Task<(string ContainerUri, string SasToken)> ContainerSasAsync(string name, BlobContainerSasPermissions permissions)
     {
         var container = Container(name);
         await container.CreateIfNotExistsAsync();
         var builder = new BlobSasBuilder(permissions, DateTimeOffset.UtcNow.Add(Lifetime)) { BlobContainerName = name, Resource = "c" };
-        return (container.Uri.ToString(), "?" + builder.ToSasQueryParameters(_credential), (int)Lifetime.TotalSeconds);
+        return (container.Uri.ToString(), "?" + builder.ToSasQueryParameters(_credential));
     }
 
     /// <summary>Creates the queue when missing and returns its URI and an add-messages token (with its leading '?').</summary>
-    public async Task<(string ContainerUri, string SasToken, int ExpiresIn)> QueueSasAsync(string name)
+    public async Task<(string ContainerUri, string SasToken)> QueueSasAsync(string name)
     {
         var queue = Queue(name);
         await queue.CreateIfNotExistsAsync();
         var builder = new QueueSasBuilder(QueueSasPermissions.Add, DateTimeOffset.UtcNow.Add(Lifetime)) { QueueName = name };
-        return (queue.Uri.ToString(), "?" + builder.ToSasQueryParameters(_credential), (int)Lifetime.TotalSeconds);
+        return (queue.Uri.ToString(), "?" + builder.ToSasQueryParameters(_credential));
     }
 }

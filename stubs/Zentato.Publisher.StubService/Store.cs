@@ -14,10 +14,8 @@ public sealed class StoredPublication
 {
     public int PublicationId; public int ComponentId; public bool IsActive; public bool PublicationFinished; public bool Deleted; public bool ActiveForAll = true;
     public string? ActualVersion; public string? Length; public string? LZipDir; public string? BasePath; public string? Version; public string? Observations;
-    public DateTime Created = DateTime.Now;
     public List<StoredCompatibility> Compatibilities = new();
     public List<object> Logs = new();
-    public int ServerRecords; public int LibraryRecords;
 }
 
 public sealed class SeedData

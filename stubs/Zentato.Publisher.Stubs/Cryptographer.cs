@@ -16,10 +16,10 @@ namespace Procad.Cryptography
             _key = key;
         }
 
-        /// <summary>Decrypts Base64 text; useHashing derives the AES key by hashing the key string, else takes its bytes.</summary>
+        /// <summary>Decrypts Base64 text; the AES key is the key string hashed (the callers always ask for hashing).</summary>
         public string Decrypt(string encryptedText, bool useHashing)
         {
-            using var aes = CreateAes(useHashing);
+            using var aes = CreateAes();
             var data = Convert.FromBase64String(encryptedText.Trim());
             return Encoding.UTF8.GetString(aes.DecryptCbc(data, aes.IV));
         }
@@ -31,24 +31,19 @@ namespace Procad.Cryptography
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
 
-            File.WriteAllText(path, Encrypt(text, true));
+            File.WriteAllText(path, Encrypt(text));
         }
 
-        private string Encrypt(string text, bool useHashing)
+        private string Encrypt(string text)
         {
-            using var aes = CreateAes(useHashing);
+            using var aes = CreateAes();
             return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(text), aes.IV));
         }
 
         // The IV comes from the key, so the same text and key always give the same file (callers compare MD5s of two writes).
-        private Aes CreateAes(bool useHashing)
+        private Aes CreateAes()
         {
-            var keyBytes = Encoding.UTF8.GetBytes(_key);
-            if (useHashing)
-                keyBytes = SHA256.HashData(keyBytes);
-            else
-                Array.Resize(ref keyBytes, 32);
-
+            var keyBytes = SHA256.HashData(Encoding.UTF8.GetBytes(_key));
             var aes = Aes.Create();
             aes.Key = keyBytes;
             aes.IV = MD5.HashData(keyBytes);

@@ -7,14 +7,10 @@ namespace Zentato.Publisher.Security.Configurations
 {
     public static class SecurityInternalDefaults
     {
-        public static int ApplicationTypeId { get; private set; }
-        public static string ApplicationId { get; private set; } = "";
         public static string Jwt { get; private set; } = "";
 
         public static void InitializeSecurityProperties(int applicationTypeId, string applicationId, string jwt)
         {
-            ApplicationTypeId = applicationTypeId;
-            ApplicationId = applicationId ?? "";
             Jwt = jwt ?? "";
         }
     }

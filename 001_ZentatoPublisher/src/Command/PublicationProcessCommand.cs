@@ -26,10 +26,11 @@ namespace Zentato.Publisher.Command
         private readonly ILogService _logService;
         private readonly IIOService _iOService;
         private readonly IBackupService _backupService;
+        private readonly IStorageService _storageService;
         private readonly IPublicationProcessFactory _publicationProcessFactory;
         private readonly CancellationTokenSource _cancellationTokenSource;
 
-        public PublicationProcessCommand(RunningPublicationViewModel runningPublicationViewModel, ModalNavigationStore modalNavigationStore, PublisherConfig publisherConfig, ILogService logService, IIOService iOService, IBackupService backupService, IPublicationProcessFactory publicationProcessFactory, CancellationTokenSource cancellationTokenSource)
+        public PublicationProcessCommand(RunningPublicationViewModel runningPublicationViewModel, ModalNavigationStore modalNavigationStore, PublisherConfig publisherConfig, ILogService logService, IIOService iOService, IBackupService backupService, IStorageService storageService, IPublicationProcessFactory publicationProcessFactory, CancellationTokenSource cancellationTokenSource)
         {
             _runningPublicationViewModel = runningPublicationViewModel;
             _modalNavigationStore = modalNavigationStore;
@@ -37,6 +38,7 @@ namespace Zentato.Publisher.Command
             _logService = logService;
             _iOService = iOService;
             _backupService = backupService;
+            _storageService = storageService;
             _publicationProcessFactory = publicationProcessFactory;
             _cancellationTokenSource = cancellationTokenSource;
         }
@@ -52,6 +54,7 @@ namespace Zentato.Publisher.Command
                 publicationService.SetViewModelValuesAction(SetValues);
                 _iOService.SetReportProgressAction(ReportStep);
                 _backupService.SetReportProgressAction(ReportProgress);
+                _storageService.SetReportProgressAction(ReportProgress);
 
                 // A resumed run takes the control list left in the temp folder instead of building
                 // and copying a new one.

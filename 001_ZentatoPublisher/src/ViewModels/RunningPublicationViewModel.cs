@@ -61,7 +61,7 @@ namespace Zentato.Publisher.ViewModels
             // The cancel dialog gets the run's token source, so confirming it stops this run.
             var cancellationTokenSource = new CancellationTokenSource();
             CancelPublicationCommand = new LoadCancelPublicationCommand(navigationStore, modalNavigationStore, cancellationTokenSource, publisherConfig, validationService, componentsService, logService, iOService, backupService, storageService, publicationProcessFactory);
-            PublicationProcessCommand = new PublicationProcessCommand(this, modalNavigationStore, publisherConfig, logService, iOService, backupService, publicationProcessFactory, cancellationTokenSource);
+            PublicationProcessCommand = new PublicationProcessCommand(this, modalNavigationStore, publisherConfig, logService, iOService, backupService, storageService, publicationProcessFactory, cancellationTokenSource);
 
             PublicationProcessCommand.Execute(null);
         }

@@ -43,8 +43,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public string PublicationContentKey { get; set; }
         [XmlArrayItem("Item")]
         public List<string> IgnoredItems { get; set; } = new List<string>();
-
-        public PublicationIni() { }
     }
 
     public class PublicationProgressInfo
@@ -83,9 +81,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public bool Uploaded { get; set; }
         public string BasePath { get; set; }
         public string ContainerName { get; set; }
-        public string BlobDirectory { get; set; }
-
-        public UploaderItem() { }
 
         public UploaderItem(string name, long size, string md5, bool uploaded, string basePath, string containerName, string blobDirectory)
         {
@@ -95,7 +90,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
             Uploaded = uploaded;
             BasePath = basePath;
             ContainerName = containerName;
-            BlobDirectory = blobDirectory;
         }
     }
 
@@ -108,8 +102,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public IgnoredItems IgnoredItems { get; set; } = new IgnoredItems();
         [XmlArrayItem("NotUpdateItem")]
         public List<NotUpdateItem> NotUpdateList { get; set; } = new List<NotUpdateItem>();
-
-        public PublisherFileConstrains() { }
     }
 
     public class IgnoredItems
@@ -120,8 +112,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public List<IgnoredItem> Files { get; set; } = new List<IgnoredItem>();
         [XmlArrayItem("Directory")]
         public List<IgnoredItem> Directories { get; set; } = new List<IgnoredItem>();
-
-        public IgnoredItems() { }
     }
 
     public class IgnoredItem
@@ -134,8 +124,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         /// <summary>Component type name the rule applies to; absent means every type.</summary>
         [XmlAttribute]
         public string ComponentType { get; set; }
-
-        public IgnoredItem() { }
     }
 
     public class NotUpdateItem
@@ -144,8 +132,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public string Name { get; set; }
         [XmlAttribute("RelativePath")]
         public string ReativePath { get; set; }
-
-        public NotUpdateItem() { }
     }
 
     /// <summary>
@@ -180,8 +166,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
         public string Description { get; set; }
         public DateTime CreationDate { get; set; }
 
-        public PublicationLog() { }
-
         public PublicationLog(string logType, string description, DateTime creationDate)
         {
             LogType = logType;
@@ -197,7 +181,6 @@ namespace Zentato.Publisher.Model.Commom.Entities
     /// </summary>
     public class Rules
     {
-        public Rules() { }
     }
 }
 

@@ -88,8 +88,6 @@ namespace Zentato.Publisher.Model.Components.Entities
         public bool FileIsToUpdate { get; set; }
         [XmlAttribute]
         public bool Uploaded { get; set; }
-
-        public ComponentFile() { }
     }
 
     /// <summary>
@@ -157,8 +155,6 @@ namespace Zentato.Publisher.Model.Components.DTOs.Responses
     {
         public List<ComponentGetResponse> ComponentGetResponse { get; set; }
         public ComponentsErrors? ComponentErrors { get; set; }
-
-        public ComponentsGetResponse() { }
     }
 
     public class ComponentGetResponse
@@ -203,8 +199,6 @@ namespace Zentato.Publisher.Model.CompatibleComponents.DTOs.Requests
     {
         public int PublicationId { get; set; }
         public int CompatibleComponentId { get; set; }
-
-        public CompatibleComponentsGetRequest() { }
 
         public CompatibleComponentsGetRequest(int publicationId, int compatibleComponentId)
         {
@@ -251,8 +245,6 @@ namespace Zentato.Publisher.Model.CompatibleComponents.DTOs.Responses
         public string CompatibilityVersion { get; set; }
         public int PublicationId { get; set; }
         public ComponentsErrors? ComponentErrors { get; set; }
-
-        public CompatibleComponentGetResponse() { }
     }
 
     public class CompatibleComponentsPostResponse

@@ -11,8 +11,6 @@ namespace Zentato.Publisher.Model.Date.DTOs
         public DateTime BaseDate { get; set; }
         public string DayType { get; set; }
         public DateTime NextBusinessDay { get; set; }
-
-        public DateGetResponse() { }
     }
 }
 
@@ -20,13 +18,11 @@ namespace Zentato.Publisher.Model.Date.Entities
 {
     public class Date
     {
-        public DateTime BaseDate { get; set; }
         public eDayType DayType { get; set; }
         public DateTime NextBusinessDay { get; set; }
 
         public Date(DateTime baseDate, eDayType dayType, DateTime nextBusinessDay)
         {
-            BaseDate = baseDate;
             DayType = dayType;
             NextBusinessDay = nextBusinessDay;
         }
@@ -51,8 +47,6 @@ namespace Zentato.Publisher.Model.Results.DTOs
         public string SerialNumber { get; set; }
         public string ComponentId { get; set; }
         public string ProductId { get; set; }
-
-        public PublisherValidationRequest() { }
 
         public PublisherValidationRequest(string serialNumber, string componentId, string productId)
         {
@@ -89,8 +83,6 @@ namespace Zentato.Publisher.Model.SharedAccessSignature.DTOs
         public string ContainerUri { get; set; }
         /// <summary>Seconds the token stays valid.</summary>
         public int ExpiresIn { get; set; }
-
-        public SharedAccessSignatureResponse() { }
     }
 }
 
@@ -100,13 +92,11 @@ namespace Zentato.Publisher.Model.SharedAccessSignature.Entities
     {
         public string SasToken { get; set; }
         public string ContainerUri { get; set; }
-        public int ExpiresIn { get; set; }
 
         public SharedAccessSignature(string sasToken, string containerUri, int expiresIn)
         {
             SasToken = sasToken;
             ContainerUri = containerUri;
-            ExpiresIn = expiresIn;
         }
     }
 }
@@ -145,8 +135,6 @@ namespace Zentato.Publisher.Model.Plugin.Entities
     {
         public string Version { get; set; }
         public string ReleaseAnnotation { get; set; }
-
-        public PluginData() { }
 
         public PluginData(string version, string releaseAnnotation)
         {
@@ -218,7 +206,5 @@ namespace Zentato.Publisher.Model.ApplicationVersionsReleases.DTOs
     public class ApplicationVersionGetResponse
     {
         public string DownloadUrl { get; set; }
-
-        public ApplicationVersionGetResponse() { }
     }
 }

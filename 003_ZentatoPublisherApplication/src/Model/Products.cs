@@ -14,15 +14,11 @@ namespace Zentato.Publisher.Model.Products.DTOs
         public string DeveloperCustomerId { get; set; }
         public bool PublicationLinkedToLibrary { get; set; }
         public int ProductGroupId { get; set; }
-
-        public ProductGetResponse() { }
     }
 
     public class ProductsGetResponse
     {
         public List<ProductGetResponse> Products { get; set; }
-
-        public ProductsGetResponse() { }
     }
 
     public class ProductUseRightGetResponse
@@ -30,8 +26,6 @@ namespace Zentato.Publisher.Model.Products.DTOs
         public int Id { get; set; }
         public int UseRightProductId { get; set; }
         public int ProductId { get; set; }
-
-        public ProductUseRightGetResponse() { }
     }
 }
 
@@ -78,8 +72,6 @@ namespace Zentato.Publisher.Model.Contracts.DTOs
     {
         public DateTime? ContractEndDate { get; set; }
         public string CustomerId { get; set; }
-
-        public ContractExpirationAndCustomerGetResponse() { }
     }
 }
 

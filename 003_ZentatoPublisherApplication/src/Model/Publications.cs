@@ -109,7 +109,6 @@ namespace Zentato.Publisher.Model.Publications.DTOs.Requests
 
     public class PublicationLibraryPostRequest
     {
-        public PublicationLibraryPostRequest() { }
     }
 }
 
@@ -275,7 +274,6 @@ namespace Zentato.Publisher.Model.Logs.DTOs.Requests
 
     public class PublicationLogPostRequest
     {
-        public int? PublicationLogId { get; set; }
         public int PublicationId { get; set; }
         public string Type { get; set; }
         public DateTime CreationDate { get; set; }
@@ -289,7 +287,6 @@ namespace Zentato.Publisher.Model.Logs.DTOs.Requests
             Type = type;
             CreationDate = creationDate;
             Description = description;
-            PublicationLogId = publicationLogId;
         }
     }
 }
@@ -311,7 +308,6 @@ namespace Zentato.Publisher.Model.PublicationLogs.DTOs.Responses
 
     public class PublicationLogPostResponse
     {
-        public PublicationLogPostResponse() { }
     }
 }
 
@@ -331,8 +327,6 @@ namespace Zentato.Publisher.Model.Logs.Entities
         public string Message { get; set; }
         public string InnerException { get; set; }
         public string Exception { get; set; }
-
-        public Log() { }
 
         public Log(int? accountId, string userId, string userName, bool isInternalUser, int? productId, string productName, string message, string innerException, string exception)
         {

@@ -1,8 +1,8 @@
 using Azure;
 using Zentato.Publisher.Application.Abstractions.Services;
-using Zentato.Publisher.Application.Extensions;
 using Zentato.Publisher.Data.Abstractions.Managers;
 using Zentato.Publisher.Data.Abstractions.Repositories;
+using Zentato.Publisher.Application.Extensions;
 using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Model.Commom.Enums;
 using Zentato.Publisher.Model.Components.Entities;
@@ -30,9 +30,6 @@ namespace Zentato.Publisher.Application.Services
         private readonly ISasRepository _sasRepository;
         private readonly IAzureManager _azureManager;
         private readonly PublisherConfig _publisherConfig;
-        private readonly PublicationProgressInfo _publicationProgressInfo = new PublicationProgressInfo(0, 0);
-
-        public Action<PublicationProgressInfo, ePublicationSteps> ReportProgressAction { get; set; }
 
         public StorageService(ISasRepository sasRepository, IAzureManager azureManager, PublisherConfig publisherConfig)
         {
@@ -41,12 +38,14 @@ namespace Zentato.Publisher.Application.Services
             _publisherConfig = publisherConfig;
         }
 
-        private string SerialNumber => _publisherConfig?.PublicationIni?.SerialNumber;
+        public Action<PublicationProgressInfo, ePublicationSteps> ReportProgressAction { get; set; }
 
         public void SetReportProgressAction(Action<PublicationProgressInfo, ePublicationSteps> action)
         {
             ReportProgressAction = action;
         }
+
+        private string SerialNumber => _publisherConfig?.PublicationIni?.SerialNumber;
 
         public async Task InsertRequestIdAsync(ComponentFilesList componentFilesList)
         {
@@ -92,8 +91,7 @@ namespace Zentato.Publisher.Application.Services
 
         public async Task UploadFilesAsync(List<UploaderItem> uploaderItems, int componentId, ComponentFilesList componentFilesList, ComponentFilesList contentFilesList, CancellationToken cancellationToken)
         {
-            _publicationProgressInfo.SetTotalItems(uploaderItems.Count);
-            _publicationProgressInfo.SetCurrentItem(0);
+            var publicationProgressInfo = new PublicationProgressInfo(uploaderItems.Count, 0);
 
             foreach (var item in uploaderItems)
             {
@@ -107,8 +105,7 @@ namespace Zentato.Publisher.Application.Services
                     item.Uploaded = true;
                 }
 
-                _publicationProgressInfo.SetUploadProgress(item);
-                ReportProgressAction?.Invoke(_publicationProgressInfo, ePublicationSteps.Uploading);
+                ReportProgressAction?.Invoke(publicationProgressInfo.SetUploadProgress(item), ePublicationSteps.Uploading);
             }
         }
 

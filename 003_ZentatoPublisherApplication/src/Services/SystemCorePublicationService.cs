@@ -2,17 +2,14 @@ using Zentato.Publisher.Application.Abstractions.Services;
 using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Data.Abstractions.Repositories;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Zentato.Publisher.Application.Services
 {
     /// <summary>
-    /// Published as a General component is; its version is the configured ComponentVersion.
+    /// Published as a General component is.
     /// </summary>
     internal class SystemCorePublicationService : GeneralPublicationService, ISystemCorePublicationService
     {
-        private readonly PublisherConfig _publisherConfig;
-
         public SystemCorePublicationService(CancellationTokenSource cancellationTokenSource,
             PublisherConfig publisherConfig,
             IPublicationsRepository publicationsRepository,
@@ -27,12 +24,6 @@ namespace Zentato.Publisher.Application.Services
                 storageService,
                 backupService)
         {
-            _publisherConfig = publisherConfig;
-        }
-
-        public override Task<string> GetVersionAsync()
-        {
-            return Task.FromResult(_publisherConfig.ComponentVersion);
         }
     }
 }

@@ -27,10 +27,12 @@ namespace Zentato.Publisher.Tests.Publication
             var config = await Run.ConfigAsync(General);
             var readme = Run.File(config, "readme.txt");
             var data = Run.File(config, Path.Combine("sub", "data.bin"));
+            var uploads = new System.Collections.Generic.List<string>();
 
-            var run = await Run.RunAsync(config);
+            var run = await Run.RunAsync(config, progress: (info, step) => { if (step == ePublicationSteps.Uploading) uploads.Add(info.Description); });
 
             await Run.AssertPublishedAsync(run, readme, data);
+            Assert.Equal(new[] { Run.Md5(readme), Run.Md5(data) }.OrderBy(m => m), uploads.OrderBy(m => m));
             Assert.Equal(File.ReadAllText(data), File.ReadAllText(Path.Combine(config.SaveCopyFolder, config.Component.Name, "sub", "data.bin")));
             Assert.False(Directory.Exists(run._componentFilesList.BasePath));
             Assert.False(File.Exists(Path.Combine(Run.TempFolder(config), "ControlList.xml")));

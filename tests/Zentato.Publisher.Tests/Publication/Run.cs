@@ -13,8 +13,10 @@ using Xunit;
 using Zentato.Publisher.Application.Abstractions.Factory;
 using Zentato.Publisher.Application.Abstractions.Services;
 using Zentato.Publisher.Application.Services;
+using Zentato.Publisher.Data.Abstractions.Repositories;
 using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Model.Commom.Enums;
+using Zentato.Publisher.Model.Components.Entities;
 
 namespace Zentato.Publisher.Tests.Publication
 {
@@ -36,7 +38,7 @@ namespace Zentato.Publisher.Tests.Publication
         /// <summary>A config for the seeded component, as picked from the components list, with a new source folder and backup folder.</summary>
         public static async Task<PublisherConfig> ConfigAsync(int componentId)
         {
-            var component = await Program.Services().GetRequiredService<IComponentsService>().GetComponentAsync(null, componentId);
+            var component = new Component(await Program.Services().GetRequiredService<IComponentsRepository>().GetComponentByComponentIdAsync(null, componentId));
             return new PublisherConfig
             {
                 Component = component, SourceFolder = Program.TempFolder().FullName, SaveCopyFolder = Program.TempFolder().FullName,
@@ -63,6 +65,7 @@ namespace Zentato.Publisher.Tests.Publication
             service.SetViewModelValuesAction((_, _) => { });
             services.GetRequiredService<IIOService>().SetReportProgressAction(_ => { });
             services.GetRequiredService<IBackupService>().SetReportProgressAction((_, _) => { });
+            services.GetRequiredService<IStorageService>().SetReportProgressAction(progress ?? ((_, _) => { }));
             return service;
         }
 

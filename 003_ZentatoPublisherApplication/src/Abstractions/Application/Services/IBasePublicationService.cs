@@ -14,7 +14,6 @@ namespace Zentato.Publisher.Application.Abstractions.Services
         void SetReportProgressAction(Action<ePublicationSteps> action);
         void SetReportProgressActionAsync(Action<PublicationProgressInfo, ePublicationSteps> action);
         void SetViewModelValuesAction(Action<int, int> action);
-        Task LoadConfigConstrainsAsync();
         Task PreCopyAsync(string sourceFolder);
         void Copy(string sourceFolder);
         Task PreUploadAsync();
@@ -25,6 +24,5 @@ namespace Zentato.Publisher.Application.Abstractions.Services
         Task BackupFilesAsync();
         void CleanTempFolder();
         Task CleanOldPublicationAsync();
-        void DeleteAllControlLists();
     }
 }

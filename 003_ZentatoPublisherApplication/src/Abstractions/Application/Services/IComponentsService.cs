@@ -8,6 +8,5 @@ namespace Zentato.Publisher.Application.Abstractions.Services
     {
         Task<IEnumerable<Component>> GetComponentsAsync();
         Task<Component> GetComponentByProductIdAsync(string serialNumber, int productId);
-        Task<Component> GetComponentAsync(string serialNumber, int componentId);
     }
 }

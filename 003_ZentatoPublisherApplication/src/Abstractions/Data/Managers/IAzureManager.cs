@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Azure.Storage.Blobs;
-using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Model.SharedAccessSignature.Entities;
 
 namespace Zentato.Publisher.Data.Abstractions.Managers
@@ -12,6 +11,5 @@ namespace Zentato.Publisher.Data.Abstractions.Managers
         Task AddMessageAsync(SharedAccessSignature sharedAccessSignature, string queue, string message);
         Task CancelDeltaAsync(SharedAccessSignature sharedAccessSignature, string requestId);
         Task FinishDeltaAsync(string requestId, string serialNumber, int componentId, SharedAccessSignature sharedAccessSignature);
-        Task<Rules> DownloadRulesValidatorAsync(SharedAccessSignature sharedAccessSignature, string blob);
     }
 }

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Zentato.Publisher.Model.Exceptions;
-using Zentato.Publisher.Model.Products.DTOs;
 using Zentato.Publisher.Model.Products.Entities;
 using Zentato.Publisher.Model.Publications.DTOs.Requests;
 using Zentato.Publisher.Model.Publications.DTOs.Responses;
@@ -11,14 +9,12 @@ using Zentato.Publisher.Model.Logs.DTOs.Requests;
 using Zentato.Publisher.Model.PublicationLogs.DTOs.Responses;
 using Zentato.Publisher.Model.CompatibleComponents.DTOs.Requests;
 using Zentato.Publisher.Model.CompatibleComponents.DTOs.Responses;
-using Zentato.Publisher.Model.PublicationLibraries.DTOs.Responses;
 
 namespace Zentato.Publisher.Data.Abstractions.Repositories
 {
     public interface IPublicationsRepository
     {
         Task<PublicationGetResponse> GetPublicationAsync(int publicationId, string serialNumber, int componentId);
-        Task<PublicationCountGetResponse> GetPublicationsCountByYearAsync(string serialNumber, int componentId, int year = 0);
         Task<PublicationCountGetResponse> GetNotDeletedPublicationsByComponentsCountAsync(string serialNumber, int componentId);
         Task<PublicationsGetResponse> GetActivePublicationsAsync(string serialNumber, int componentId);
         Task<PublicationActiveForAllResponse> IsPublicationActiveForAllAsync(int publicationId, string serialNumber, int componentId);
@@ -30,6 +26,5 @@ namespace Zentato.Publisher.Data.Abstractions.Repositories
         Task<PublicationLogsPostResponse> PostPublicationLogsAsync(PublicationLogsPostRequest request, string serialNumber, int componentId);
         Task<PublicationDeleteResponse> DeleteInvalidPublicationAsync(string serialNumber, int componentId, int publicationId);
         Task<CompatibleComponentsPostResponse> PostCompatibleComponentsAsync(string serialNumber, int componentId, CompatibleComponentsPostRequest request);
-        Task<PublicationLibraryPostRsponse> PostPublicationsLibrariesAsync(PublicationLibraryPostRequest request, string serialNumber, int componentId);
     }
 }
