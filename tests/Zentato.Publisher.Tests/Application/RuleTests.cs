@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -78,6 +79,31 @@ namespace Zentato.Publisher.Tests.Application
             var invalid = source.GetInvalidFilesInDirectory("#%&").Select(p => Path.GetRelativePath(source.FullName, p)).OrderBy(p => p).ToList();
 
             Assert.Equal(new[] { "a#b.txt", "bad%folder", Path.Combine("sub", "c&d.txt") }, invalid);
+        }
+
+        [Fact]
+        public void SaveCopyFolderIsCreatedAndCheckedForWriting()
+        {
+            var ioService = Program.Services().GetRequiredService<IIOService>();
+            var folder = Path.Combine(Program.TempFolder().FullName, "backup", "copy");
+            var underAFile = Path.Combine(Program.TempFolder().FullName, "file.txt");
+            File.WriteAllText(underAFile, "");
+
+            Assert.Null(ioService.DirectoryChosenIsValid(folder));
+            Assert.Empty(Directory.GetFileSystemEntries(folder));
+            Assert.ThrowsAny<IOException>(() => ioService.DirectoryChosenIsValid(Path.Combine(underAFile, "copy")));
+        }
+
+        [Fact]
+        public void ErrorsAreWrittenToTheLogFile()
+        {
+            var message = Guid.NewGuid().ToString();
+
+            Program.Services().GetRequiredService<ILogService>().Log(new InvalidOperationException(message, new Exception("inner cause")));
+
+            var log = File.ReadAllText(Path.Combine(Path.GetTempPath(), "ZentatoPublisher", "Log.json"));
+            Assert.Contains(message, log);
+            Assert.Contains("inner cause", log);
         }
     }
 }
