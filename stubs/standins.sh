@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Starts or stops the stand-ins of the outside pieces: Azurite (blob 10000, queue 10001) and the stub update
-# service (default http://127.0.0.1:5080), both on 127.0.0.1. Usage: stubs/standins.sh start|stop
+# service (default http://127.0.0.1:5080), both on 127.0.0.1. Usage: stubs/standins.sh start|stop|run COMMAND...
+# run starts them, runs the command with ZENTATO_SERVICE_URI pointing at the stub service, then stops them.
 set -euo pipefail
 
 here="$(cd "$(dirname "${BASH_SOURCE[0]}")" && pwd)"
@@ -58,5 +59,6 @@ stop() {
 case "${1:-}" in
   start) start ;;
   stop) stop ;;
-  *) echo "usage: $0 start|stop" >&2; exit 2 ;;
+  run) shift; trap stop EXIT; start; ZENTATO_SERVICE_URI="$service_url" "$@" ;;
+  *) echo "usage: $0 start|stop|run COMMAND..." >&2; exit 2 ;;
 esac

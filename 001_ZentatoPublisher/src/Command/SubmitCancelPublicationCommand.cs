@@ -8,7 +8,7 @@ namespace Zentato.Publisher.Command
 
     /// <summary>
     /// Confirms the cancel: the running publication's token is cancelled, so the run stops and
-    /// drops what it left, and the components screen is shown again.
+    /// drops what it left, and the components screen is shown again; the next publish is a new run.
     /// </summary>
     public class SubmitCancelPublicationCommand : CommandBase
     {
@@ -42,6 +42,7 @@ namespace Zentato.Publisher.Command
         public override void Execute(object parameter)
         {
             _cancellationTokenSource.Cancel();
+            _publisherConfig.SetContinuePublication(false);
             _modalNavigationStore.Close();
 
             new LoadComponentsViewModelCommand(_navigationStore, _modalNavigationStore, _validationService, _componentsService, _logService, _iOService, _backupService, _storageService, _publicationProcessFactory, _publisherConfig).Execute(null);

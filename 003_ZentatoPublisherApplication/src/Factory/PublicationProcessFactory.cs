@@ -33,7 +33,7 @@ namespace Zentato.Publisher.Application.Factory
                 eComponentType.Catalog => typeof(CatalogPublicationService),
                 eComponentType.System => typeof(SystemPublicationService),
                 eComponentType.SystemCore => typeof(SystemCorePublicationService),
-                eComponentType.Program or eComponentType.ProgramZentato or eComponentType.ProgramProject2D => typeof(ProgramPublicationService),
+                eComponentType.ProgramZentato or eComponentType.ProgramProject2D => typeof(ProgramPublicationService),
                 _ => typeof(GeneralPublicationService)
             };
 

@@ -144,8 +144,7 @@ namespace Zentato.Publisher.Model.Components.Enums
         ProgramProject2D,
         ProgramZentato,
         System,
-        SystemCore,
-        Program
+        SystemCore
     }
 }
 

@@ -33,8 +33,9 @@ namespace Zentato.Publisher.Tests.Data
         {
             var updates = Program.Services().GetRequiredService<IUpdatesRepository>();
 
-            Assert.Null(await updates.GetUpdateAsync("2.0.0.0", "ZentatoPublisher"));
-            Assert.Equal("http://127.0.0.1:5080/downloads/ZentatoPublisher-2.0.0.0.zip", (await updates.GetUpdateAsync("1.9.3.0", "ZentatoPublisher")).DownloadUrl);
+            // The program's own version (1.0.0.0, none is set) is the newest seeded one.
+            Assert.Null(await updates.GetUpdateAsync("1.0.0.0", "ZentatoPublisher"));
+            Assert.Equal("http://127.0.0.1:5080/downloads/ZentatoPublisher-1.0.0.0.zip", (await updates.GetUpdateAsync("0.9.3.0", "ZentatoPublisher")).DownloadUrl);
         }
 
         [Fact]

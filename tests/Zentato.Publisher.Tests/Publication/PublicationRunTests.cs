@@ -15,7 +15,7 @@ namespace Zentato.Publisher.Tests.Publication
     [Collection("stand-ins")]
     public class PublicationRunTests
     {
-        private const int General = 10, Tools = 11, Plugins = 12, Catalog = 20;
+        private const int Program = 1, General = 10, Tools = 11, Plugins = 12, Catalog = 20;
 
         private static (int, string)[] Compatibilities(JsonElement publication) =>
             publication.GetProperty("Compatibilities").EnumerateArray()
@@ -48,6 +48,18 @@ namespace Zentato.Publisher.Tests.Publication
 
             Assert.Equal("1.0.0", publication.GetProperty("Version").GetString());
             Assert.Equal(new[] { (1, "5.2") }, Compatibilities(publication));
+        }
+
+        [Fact]
+        public async Task ProgramRunCarriesTheVersionItWasGiven()
+        {
+            var config = await Run.ConfigAsync(Program);
+            config.ComponentVersion = "7.3.1";
+            var binary = Run.File(config, Path.Combine("bin", "program.exe"));
+
+            var publication = await Run.AssertPublishedAsync(await Run.RunAsync(config), binary);
+
+            Assert.Equal("7.3.1", publication.GetProperty("Version").GetString());
         }
 
         [Fact]
