@@ -114,7 +114,8 @@ public partial class App : System.Windows.Application
         }
         else
         {
-            if (!_publisherConfig.SourceIsCatalog)
+            // OnStartup has already signed in when it got no token from the arguments.
+            if (!_publisherConfig.SourceIsCatalog && string.IsNullOrEmpty(token))
             {
                 await ReloginAsync();
             }
@@ -123,7 +124,7 @@ public partial class App : System.Windows.Application
 
     protected override void OnExit(ExitEventArgs args)
     {
-        _host.StopAsync();
+        _host.StopAsync().GetAwaiter().GetResult();
         _host.Dispose();
 
         base.OnExit(args);

@@ -65,11 +65,19 @@ namespace Zentato.Network.Http
             return await ExecuteRequestAsync(async () =>
             {
                 // A fresh request message is built on each attempt, because an HttpRequestMessage
-                // cannot be sent twice. The same content object is reused across retries.
+                // cannot be sent twice. The same content object is reused across retries, so it is
+                // taken off the message before the message is disposed.
                 using (var requestMessage = CreateRequestMessage(httpMethod, endpoint, content, headers))
                 {
-                    return await _httpClient.SendAsync(requestMessage, token)
-                        .ConfigureAwait(false);
+                    try
+                    {
+                        return await _httpClient.SendAsync(requestMessage, token)
+                            .ConfigureAwait(false);
+                    }
+                    finally
+                    {
+                        requestMessage.Content = null;
+                    }
                 }
 
             }, endpoint, retryPolicy).ConfigureAwait(false);
@@ -166,11 +174,12 @@ namespace Zentato.Network.Http
         {
             // Only results matching the predicate are retried. Thrown exceptions pass straight
             // through. The wait is the same before every retry, for example 3 retries at 2 seconds
-            // add up to 6 seconds of waiting.
+            // add up to 6 seconds of waiting. Each discarded response is disposed.
             return Policy
                 .HandleResult(policy.Predicate)
                 .WaitAndRetryAsync(policy.RetryCount,
-                t => TimeSpan.FromSeconds(policy.WaitingSeconds));
+                t => TimeSpan.FromSeconds(policy.WaitingSeconds),
+                (result, wait) => result.Result?.Dispose());
         }
 
         private HttpRequestMessage CreateRequestMessage(HttpMethod method, string endpoint, HttpContent content = null,

@@ -57,7 +57,7 @@ namespace Zentato.Publisher.Command
 
         private void ChooseFolder()
         {
-            var dialog = new FolderBrowserDialog();
+            using var dialog = new FolderBrowserDialog();
             dialog.Description = PublisherResources.ChooseComponentFolder;
             dialog.RootFolder = Environment.SpecialFolder.Desktop;
             if (dialog.ShowDialog() == DialogResult.OK)

@@ -31,7 +31,7 @@ namespace Zentato.Publisher.Command
         {
             try
             {
-                var dialog = new FolderBrowserDialog();
+                using var dialog = new FolderBrowserDialog();
                 dialog.Description = PublisherResources.ChooseSaveCopyFolder;
                 dialog.RootFolder = Environment.SpecialFolder.Desktop;
                 if (dialog.ShowDialog() == DialogResult.OK)

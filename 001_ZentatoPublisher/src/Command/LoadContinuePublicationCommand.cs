@@ -116,13 +116,13 @@ namespace Zentato.Publisher.Command
                     _saveCopyViewModel.LoadRunningPublicationProcessCommand.Execute(null);
                 }
             }           
-            catch (System.Exception)
+            catch (System.Exception e)
             {
                 // On any failure, such as an unreadable list, ControlList.xml is removed so the
-                // next start does not offer the same resume again. No error message is shown; the
-                // modal is just closed.
+                // next start does not offer the same resume again. The error is logged and shown.
                 DeleteTempFiles();
                 _modalNavigationStore.Close();
+                _modalNavigationStore.CurrentViewModel = new ErrorMessageViewModel(_modalNavigationStore, e.HandleException(_logService));
             }
         }
 

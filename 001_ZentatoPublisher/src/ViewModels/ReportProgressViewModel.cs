@@ -231,18 +231,17 @@ namespace Zentato.Publisher.ViewModels
         }
 
         /// <summary>
-        /// Writes the fields directly, so no change notification is raised. The view only updates
-        /// if something raises the change later. The derived descriptions still reflect the new
-        /// values when they are read.
+        /// Goes through the setters, so each changed value raises its change notification. The
+        /// derived descriptions reflect the new values when they are read.
         /// </summary>
         public void SetProperties(PublicationProgressInfo publicationProgressInfo)
         {
-            _currentItem = publicationProgressInfo.CurrentItem;
-            _description = publicationProgressInfo.Description;
-            _md5 = publicationProgressInfo.MD5;
-            _size = publicationProgressInfo.Size;
-            _totalItems = publicationProgressInfo.TotalItems;
-            _uploaded = publicationProgressInfo.Uploaded;
+            CurrentItem = publicationProgressInfo.CurrentItem;
+            Description = publicationProgressInfo.Description;
+            MD5 = publicationProgressInfo.MD5;
+            Size = publicationProgressInfo.Size;
+            TotalItems = publicationProgressInfo.TotalItems;
+            Uploaded = publicationProgressInfo.Uploaded;
         }
     }
 }

@@ -35,8 +35,9 @@ namespace Zentato.Publisher.Application.Extensions
         public static string GetRelativePath(this string basePath, string fullPath)
         {
             // Replace removes every occurrence of the base, not just a leading prefix, and the
-            // comparison is case-sensitive.
-            var path = fullPath.Replace("\\", "/").Replace(basePath.Replace("\\", "/"), "");            
+            // comparison is case-sensitive. A trailing separator on the base is dropped, so the
+            // base's own folder is matched too.
+            var path = fullPath.Replace("\\", "/").Replace(basePath.Replace("\\", "/").TrimEnd('/'), "");            
 
             if (path.StartsWith("/"))
                 path = path.Remove(0, 1);

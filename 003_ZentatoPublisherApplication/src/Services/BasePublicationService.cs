@@ -115,11 +115,11 @@ namespace Zentato.Publisher.Application.Services
             var configFile = await _publicationsRepository.GetConfigContentAsync(_publisherConfig?.PublicationIni?.SerialNumber, _publisherConfig.Component.ComponentId);
 
             // When the server returns no config, the constraints embedded in this assembly are
-            // used instead; in that branch _constrains stays unset, so control lists loaded later
-            // get null Constrains.
+            // used instead.
             if (configFile == null || string.IsNullOrEmpty(configFile))
             {
                 _configFile = OpenConfigFile();
+                _constrains = _configFile;
                 _componentFilesList.Constrains = _configFile;
                 return;
             }
@@ -335,10 +335,9 @@ namespace Zentato.Publisher.Application.Services
 
             ZipPublicationCopyFiles(componentFileslist.ComponentFiles, sourceFolder, _componentFilesList.BasePath);
 
-            // File sizes are summed as strings, each step parsing both sides to int and formatting
-            // back; three files of "10", "20" and "5" give 35. A total above int.MaxValue (about 2
-            // GB) throws OverflowException, unlike GetTotalLength, which sums in long.
-            var totalLength = componentFileslist.ComponentFiles.Count > 0 ? int.Parse(componentFileslist.ComponentFiles.Select(e => e.Lenght).Aggregate((i, j) => (int.Parse(i) + int.Parse(j)).ToString())) : 0;
+            // File sizes are summed as strings, each step parsing both sides to long and formatting
+            // back; three files of "10", "20" and "5" give 35.
+            var totalLength = componentFileslist.ComponentFiles.Count > 0 ? long.Parse(componentFileslist.ComponentFiles.Select(e => e.Lenght).Aggregate((i, j) => (long.Parse(i) + long.Parse(j)).ToString())) : 0;
             _publicationHistoryService.RegisterPublisherLog(eLogDataType.FilesReadyForPublication, componentFileslist.ComponentFiles.Count, Path.Combine(ApplicationInfo.BASETEMPFOLDER, _componentFilesList.Name, "publication.log"));
             _publicationHistoryService.RegisterPublisherLog(eLogDataType.TotalLengthFiles, totalLength, Path.Combine(ApplicationInfo.BASETEMPFOLDER, _componentFilesList.Name, "publication.log"));
         }

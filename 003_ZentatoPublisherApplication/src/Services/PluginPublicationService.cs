@@ -178,9 +178,7 @@ namespace Zentato.Publisher.Application.Services
                     var pluginFile = new FileInfo(pluginDataFilePath);
                     var fileTemp = new FileInfo(Path.Combine(Path.GetTempPath(), "PD", "plugin_zip.data"));
 
-                    // The reader is not disposed if encryption or zipping throws, which leaves the
-                    // source file open.
-                    var reader = pluginFile.OpenText();
+                    using var reader = pluginFile.OpenText();
                     pluginRetroCompat.WriteEncryptedFile(reader.ReadToEnd(), fileTemp.FullName);
 
                     Zip.Compactar(fileTemp.FullName, destPath);
@@ -205,7 +203,7 @@ namespace Zentato.Publisher.Application.Services
                     // overwriting each other's file; the PD temp folder is assumed to exist.
                     var fileTemp = new FileInfo(Path.Combine(Path.GetTempPath(), "PD", "plugin_md5.data"));
 
-                    var reader = pluginFile.OpenText();
+                    using var reader = pluginFile.OpenText();
                     pluginRetroCompat.WriteEncryptedFile(reader.ReadToEnd(), fileTemp.FullName);
 
                     var md5 = await fileTemp.CalcularStringMD5Async();

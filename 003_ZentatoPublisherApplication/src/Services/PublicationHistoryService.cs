@@ -106,7 +106,7 @@ namespace Zentato.Publisher.Application.Services
         /// <summary>
         /// register informations on current disk publication.log
         /// </summary>
-        public void RegisterPublisherLog(eLogDataType code, int value)
+        public void RegisterPublisherLog(eLogDataType code, long value)
         {
             if (_publisherLogHelper.Logs == null)
             {
@@ -123,7 +123,7 @@ namespace Zentato.Publisher.Application.Services
         /// <summary>
         /// register informations on the given publication.log
         /// </summary>
-        public void RegisterPublisherLog(eLogDataType code, int value, string filePath)
+        public void RegisterPublisherLog(eLogDataType code, long value, string filePath)
         {
             if (_publisherLogHelper.Logs == null)
             {
@@ -149,20 +149,20 @@ namespace Zentato.Publisher.Application.Services
                 files = componentFiles.ToList();
             }
 
-            int filesSize = 0;
+            long filesSize = 0;
 
             if (files != null && files.Count > 0)
             {
                 // Lenght values are parsed as text, summed, and turned back into text at each
-                // step, so the result is the total byte count as an int. For example
+                // step, so the result is the total byte count as a long. For example
                 // "100","250","50" gives "350" and then 350. Any value that is not an integer
-                // makes int.Parse throw, and a total above int.MaxValue overflows.
-                filesSize = int.Parse(files.Select(e => e.Lenght).Aggregate((i, j) => (int.Parse(i) + int.Parse(j)).ToString()));
+                // makes long.Parse throw.
+                filesSize = long.Parse(files.Select(e => e.Lenght).Aggregate((i, j) => (long.Parse(i) + long.Parse(j)).ToString()));
             }
 
-            // Only this call adds a new timestamp entry on every run. The two UpdateLogFile calls
-            // below overwrite an existing entry for their type rather than adding another one.
-            RegisterPublisherLog(eLogDataType.ComponentFileCount);
+            // Each UpdateLogFile call overwrites an existing entry for its type rather than adding
+            // another one.
+            UpdateLogFile(eLogDataType.ComponentFileCount, files.Count);
             UpdateLogFile(eLogDataType.ComponentFileCountUploaded, files.Where(c => c.Uploaded).Count());
             UpdateLogFile(eLogDataType.ComponentFilesSize, filesSize);
 
@@ -260,12 +260,11 @@ namespace Zentato.Publisher.Application.Services
 
         /// <summary>
         /// An existing entry of this type has its value overwritten in place. When there is none, a
-        /// new entry is appended. This expects Logs to be non-null already, which
-        /// RegisterUploadLogsAsync ensures by registering an entry first.
+        /// new entry is appended, to a new list if there is none yet.
         /// </summary>
-        private void UpdateLogFile(eLogDataType code, int value)
+        private void UpdateLogFile(eLogDataType code, long value)
         {
-            var log = _publisherLogHelper.Logs.FirstOrDefault(l => l.LogType == code);
+            var log = _publisherLogHelper.Logs?.FirstOrDefault(l => l.LogType == code);
 
             if (log == null)
             {

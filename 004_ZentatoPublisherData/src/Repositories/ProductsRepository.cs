@@ -79,10 +79,12 @@ namespace Zentato.Publisher.Data.Repositories
 
             var result = await _zentatoNetworkClient.SendRequestAsync(resource);
 
-            // Only 404 is turned into null here. Any other status goes straight on to
-            // deserialisation.
+            // Only 404 is turned into null here. Any other failure throws.
             if (result.StatusCode == HttpStatusCode.NotFound)
                 return null;
+
+            if (!result.IsSuccessStatusCode)
+                throw new Exception("response");
 
             return
                 _jsonSerialzier.Deserialize<ProductsGetResponse>(await result.Content.ReadAsStringAsync())

@@ -373,7 +373,7 @@ namespace Zentato.Publisher.Data.Repositories
 
             if (request == null)
             {
-                return new CompatibleComponentsPostResponse(ComponentsErrors.None);
+                return new CompatibleComponentsPostResponse(ComponentsErrors.InvalidParameters);
             }
 
             var resource = new PostCompatibleComponentsResource(request, serialNumber, componentId, _jsonSerializer);

@@ -4,6 +4,7 @@ using Zentato.Network.Abstractions.Http.Interfaces.Responses;
 using Zentato.Publisher.Data.Abstractions.Clients;
 using Zentato.Publisher.Data.Abstractions.Repositories;
 using Zentato.Publisher.Data.Abstractions.Serializers;
+using Zentato.Publisher.Data.Exceptions;
 using Zentato.Publisher.Data.Extensions;
 using Zentato.Publisher.Data.Resources;
 using Zentato.Publisher.Model.SharedAccessSignature.DTOs;
@@ -13,8 +14,7 @@ namespace Zentato.Publisher.Data.Repositories
 {
     /// <summary>
     /// Fetches shared access signatures from the update service. Each method returns null when the
-    /// service answers 404 Not Found; any other status, including errors, is read and deserialized
-    /// as if it held a signature.
+    /// service answers 404 Not Found; any other error status throws RemoteRequestException.
     /// </summary>
     internal sealed class SasRepository : ISasRepository
     {
@@ -43,6 +43,9 @@ namespace Zentato.Publisher.Data.Repositories
             if (remoteReponse.StatusCode == HttpStatusCode.NotFound)
                 return null;
 
+            if (!remoteReponse.IsSuccessStatusCode)
+                throw new RemoteRequestException(remoteReponse.StatusCode);
+
             var sasTokenResponseString = await remoteReponse.Content.ReadAsStringAsync();
 
             var sharedAccessSignatureResponse = _jsonSerializer.Deserialize<SharedAccessSignatureResponse>(sasTokenResponseString);
@@ -65,6 +68,9 @@ namespace Zentato.Publisher.Data.Repositories
             if (remoteReponse.StatusCode == HttpStatusCode.NotFound)
                 return null;
 
+            if (!remoteReponse.IsSuccessStatusCode)
+                throw new RemoteRequestException(remoteReponse.StatusCode);
+
             var sasTokenResponseString = await remoteReponse.Content.ReadAsStringAsync();
 
             var sharedAccessSignatureResponse = _jsonSerializer.Deserialize<SharedAccessSignatureResponse>(sasTokenResponseString);
@@ -84,6 +90,9 @@ namespace Zentato.Publisher.Data.Repositories
 
             if (remoteReponse.StatusCode == HttpStatusCode.NotFound)
                 return null;
+
+            if (!remoteReponse.IsSuccessStatusCode)
+                throw new RemoteRequestException(remoteReponse.StatusCode);
 
             var sasTokenResponseString = await remoteReponse.Content.ReadAsStringAsync();
 

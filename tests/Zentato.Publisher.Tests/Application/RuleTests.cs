@@ -4,13 +4,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 using Zentato.Publisher.Application.Abstractions.Services;
 using Zentato.Publisher.Application.Exceptions;
 using Zentato.Publisher.Application.Exceptions.Errors;
 using Zentato.Publisher.Application.Extensions;
+using Zentato.Publisher.Application.Infraestructure.App;
 using Zentato.Publisher.Model.Commom.Enums;
+using Zentato.Publisher.Model.Components.Entities;
 
 namespace Zentato.Publisher.Tests.Application
 {
@@ -92,6 +95,23 @@ namespace Zentato.Publisher.Tests.Application
             Assert.Null(ioService.DirectoryChosenIsValid(folder));
             Assert.Empty(Directory.GetFileSystemEntries(folder));
             Assert.ThrowsAny<IOException>(() => ioService.DirectoryChosenIsValid(Path.Combine(underAFile, "copy")));
+        }
+
+        [Fact]
+        public async Task UploadLogHoldsOneFileCountAndTheSizeBeyondTwoGigabytes()
+        {
+            var history = Program.Services().GetRequiredService<IPublicationHistoryService>();
+            var name = Guid.NewGuid().ToString("N");
+            var logPath = Path.Combine(ApplicationInfo.BASETEMPFOLDER, name, "publication.log");
+            history.SetFilePath(name);
+            history.LoadPublisherLogFile(logPath);
+            var files = new List<ComponentFile> { new() { Lenght = "2000000000", Uploaded = true }, new() { Lenght = "2000000000" } };
+
+            await history.RegisterUploadLogsAsync(files);
+            await history.RegisterUploadLogsAsync(files);
+
+            string Value(eLogDataType type) => XDocument.Load(logPath).Descendants("Log").Single(l => (string)l.Attribute("LogType") == type.ToString()).Attribute("Value").Value;
+            Assert.Equal(("2", "1", "4000000000"), (Value(eLogDataType.ComponentFileCount), Value(eLogDataType.ComponentFileCountUploaded), Value(eLogDataType.ComponentFilesSize)));
         }
 
         [Fact]

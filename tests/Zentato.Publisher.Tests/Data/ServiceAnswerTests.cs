@@ -1,11 +1,20 @@
+using System;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
+using Zentato.Network.Abstractions.Http.Interfaces.Resources;
+using Zentato.Network.Abstractions.Http.Interfaces.Responses;
+using Zentato.Network.Http.Responses;
 using Zentato.Publisher.Application.Abstractions.Services;
+using Zentato.Publisher.Bootstrap.Extensions;
+using Zentato.Publisher.Data.Abstractions.Clients;
 using Zentato.Publisher.Data.Abstractions.Repositories;
 using Zentato.Publisher.Data.Exceptions;
+using Zentato.Publisher.Model.Commom.Entities;
 using Zentato.Publisher.Model.Components.Enums;
 using Zentato.Publisher.Model.Exceptions;
 
@@ -59,6 +68,32 @@ namespace Zentato.Publisher.Tests.Data
 
             Assert.Equal(PublicationErrors.PublicationDatabaseConnectionError, response.PublicationErrors);
             Assert.Equal(0, response.PublicationId);
+            var compatibilities = await Program.Services().GetRequiredService<IPublicationsRepository>().PostCompatibleComponentsAsync("SN-TEST", 10, null);
+            Assert.Equal(ComponentsErrors.InvalidParameters, compatibilities.ComponentErrors);
+        }
+
+        /// <summary>Answers every request with a server error and its JSON body.</summary>
+        private sealed class FailingClient : IUpdateFunctionNetworkClient, IZentatoNetworkClient
+        {
+            public Task<IRemoteResponse> SendRequestAsync(IRemoteResource remoteResource, CancellationToken token = default) =>
+                Task.FromResult<IRemoteResponse>(new RemoteResponse(HttpStatusCode.InternalServerError, new StringContent("{\"Message\":\"failed\"}"), null, false));
+
+            public void ResetCircuit() { }
+        }
+
+        [Fact]
+        public async Task ServerErrorIsNotReadAsProductsOrSignatures()
+        {
+            var client = new FailingClient();
+            var services = new ServiceCollection().AddSingleton(new PublisherConfig()).ConfigureDependencies()
+                .AddSingleton<IUpdateFunctionNetworkClient>(client).AddSingleton<IZentatoNetworkClient>(client).BuildServiceProvider();
+            var sas = services.GetRequiredService<ISasRepository>();
+
+            await Assert.ThrowsAsync<Exception>(() => services.GetRequiredService<IProductsRepository>().GetLicenseProductsAsync(new[] { 21 }));
+            foreach (var call in new Func<Task>[] { () => sas.GetPublisherWriteContainerSasTokenAsync("files", "SN-TEST", 10),
+                                                    () => sas.GetAddQueueTokenAsync("delta", "SN-TEST", 10),
+                                                    () => sas.GetReadContainerTokenAsync("deltas", "SN-TEST", 10) })
+                Assert.Equal(HttpStatusCode.InternalServerError, (await Assert.ThrowsAsync<RemoteRequestException>(call)).HttpStatusCode);
         }
     }
 }

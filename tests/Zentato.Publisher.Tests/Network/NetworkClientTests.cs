@@ -22,16 +22,18 @@ namespace Zentato.Publisher.Tests.Network
         {
             private readonly Queue<Func<HttpRequestMessage, HttpResponseMessage>> _answers = new();
             public List<HttpRequestMessage> Requests { get; } = new();
+            public List<string> Bodies { get; } = new();
 
             public Handler(params Func<HttpRequestMessage, HttpResponseMessage>[] answers)
             {
                 foreach (var answer in answers) _answers.Enqueue(answer);
             }
 
-            protected override Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 Requests.Add(request);
-                return Task.FromResult(_answers.Dequeue()(request));
+                Bodies.Add(request.Content == null ? null : await request.Content.ReadAsStringAsync(cancellationToken));
+                return _answers.Dequeue()(request);
             }
         }
 
@@ -62,15 +64,15 @@ namespace Zentato.Publisher.Tests.Network
         private static HttpResponseMessage Answer(HttpStatusCode code) => new HttpResponseMessage(code) { Content = new StringContent(code.ToString()) };
 
         [Fact]
-        public async Task A429AnswerIsRetriedAndTheLaterAnswerReturned()
+        public async Task A429AnswerIsRetriedWithItsBodyAndTheLaterAnswerReturned()
         {
             var handler = new Handler(_ => Answer((HttpStatusCode)429), _ => Answer(HttpStatusCode.OK));
 
-            var response = await new Client(handler).SendRequestAsync(new Resource());
+            var response = await new Client(handler).SendRequestAsync(new Resource { HttpContent = new StringContent("the body") });
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             Assert.True(response.IsSuccessStatusCode);
-            Assert.Equal(2, handler.Requests.Count);
+            Assert.Equal(new[] { "the body", "the body" }, handler.Bodies);
             Assert.Equal("http://127.0.0.1:1/PublicationsService/Components", handler.Requests[1].RequestUri.ToString());
         }
 

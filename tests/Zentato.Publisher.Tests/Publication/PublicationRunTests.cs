@@ -28,11 +28,15 @@ namespace Zentato.Publisher.Tests.Publication
             var readme = Run.File(config, "readme.txt");
             var data = Run.File(config, Path.Combine("sub", "data.bin"));
             var uploads = new System.Collections.Generic.List<string>();
+            // A source folder chosen with a trailing separator.
+            var folderName = Path.GetFileName(config.SourceFolder);
+            config.SourceFolder += Path.DirectorySeparatorChar;
 
             var run = await Run.RunAsync(config, progress: (info, step) => { if (step == ePublicationSteps.Uploading) uploads.Add(info.Description); });
 
             await Run.AssertPublishedAsync(run, readme, data);
             Assert.Equal(new[] { Run.Md5(readme), Run.Md5(data) }.OrderBy(m => m), uploads.OrderBy(m => m));
+            Assert.Equal(new[] { folderName, folderName + "/sub" }, run._componentFilesList.ComponentFiles.Select(f => f.RelativePath).OrderBy(p => p));
             Assert.Equal(File.ReadAllText(data), File.ReadAllText(Path.Combine(config.SaveCopyFolder, config.Component.Name, "sub", "data.bin")));
             Assert.False(Directory.Exists(run._componentFilesList.BasePath));
             Assert.False(File.Exists(Path.Combine(Run.TempFolder(config), "ControlList.xml")));

@@ -28,7 +28,7 @@ namespace Zentato.Publisher.Infraestructure.App
             // result stays empty.
             foreach (var document in documents)
             {
-                result = $"{document.Attribute("Version").Value}.{document.Attribute("Revision").Value}.{document.Attribute("Build").Value}.";
+                result = $"{document.Attribute("Version").Value}.{document.Attribute("Revision").Value}.{document.Attribute("Build").Value}";
             }
 
             return result;

@@ -10,7 +10,7 @@ namespace Zentato.Publisher.Application.Abstractions.Services
         void LoadPublisherLogFile(string filePath);
         void RegisterPublisherLog(eLogDataType logDataType);
         void RegisterPublisherLog(eLogDataType logDataType, string filePath);
-        void RegisterPublisherLog(eLogDataType code, int value, string filePath);
+        void RegisterPublisherLog(eLogDataType code, long value, string filePath);
         Task RegisterUploadLogsAsync(List<ComponentFile> componentFiles = null);
         Task PostPublicationLogsAsync();
         Task FinalizePublicationLogsAsync(int publicationId);
