@@ -335,9 +335,7 @@ namespace Zentato.Publisher.Application.Services
 
             ZipPublicationCopyFiles(componentFileslist.ComponentFiles, sourceFolder, _componentFilesList.BasePath);
 
-            // File sizes are summed as strings, each step parsing both sides to long and formatting
-            // back; three files of "10", "20" and "5" give 35.
-            var totalLength = componentFileslist.ComponentFiles.Count > 0 ? long.Parse(componentFileslist.ComponentFiles.Select(e => e.Lenght).Aggregate((i, j) => (long.Parse(i) + long.Parse(j)).ToString())) : 0;
+            var totalLength = long.Parse(GetTotalLength(componentFileslist));
             _publicationHistoryService.RegisterPublisherLog(eLogDataType.FilesReadyForPublication, componentFileslist.ComponentFiles.Count, Path.Combine(ApplicationInfo.BASETEMPFOLDER, _componentFilesList.Name, "publication.log"));
             _publicationHistoryService.RegisterPublisherLog(eLogDataType.TotalLengthFiles, totalLength, Path.Combine(ApplicationInfo.BASETEMPFOLDER, _componentFilesList.Name, "publication.log"));
         }
